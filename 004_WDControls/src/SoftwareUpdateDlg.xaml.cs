@@ -160,7 +160,7 @@ namespace WDControls
                 var upgradeCode = System.Configuration.ConfigurationManager.AppSettings["UpgradeCode"];
                 string version4digits = ComponentInfo.GetProductVersion4Digits(upgradeCode, assembly);
 
-                WDUpdateLib.WDUpdate ws = new WDUpdateLib.WDUpdate();
+                RenreRio.Updater ws = new RenreRio.Updater();
                 ws.ProductID = System.Configuration.ConfigurationManager.AppSettings["UpdatePID"];
                 ws.SoftwareID = System.Configuration.ConfigurationManager.AppSettings["UpdateSWID"];
                 ws.UpdateType = System.Configuration.ConfigurationManager.AppSettings["UpdateType"]; ;

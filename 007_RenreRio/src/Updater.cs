@@ -77,6 +77,106 @@ namespace RenreRio
 			}
 		}
 
+		public unsafe string ProductID
+		{
+			set
+			{
+				this.TestHR(this.p->put_ProductID(value));
+			}
+		}
+
+		public unsafe string SoftwareID
+		{
+			set
+			{
+				this.TestHR(this.p->put_SoftwareID(value));
+			}
+		}
+
+		public unsafe string UpdateType
+		{
+			set
+			{
+				this.TestHR(this.p->put_UpdateType(value));
+			}
+		}
+
+		public unsafe string Language
+		{
+			set
+			{
+				this.TestHR(this.p->put_Language(value));
+			}
+		}
+
+		/// <summary>
+		/// The installed version; only a newer one counts as an update.
+		/// </summary>
+		public unsafe string Version
+		{
+			set
+			{
+				this.TestHR(this.p->put_Version(value));
+			}
+		}
+
+		public unsafe string OSVersion
+		{
+			set
+			{
+				this.TestHR(this.p->put_OSVersion(value));
+			}
+		}
+
+		public unsafe string AvailableVersion
+		{
+			get
+			{
+				string value;
+				this.TestHR(this.p->get_AvailableVersion(out value));
+				return value;
+			}
+		}
+
+		public unsafe string ReadMeUrl
+		{
+			get
+			{
+				string value;
+				this.TestHR(this.p->get_ReadMeUrl(out value));
+				return value;
+			}
+		}
+
+		/// <summary>
+		/// The local file that the update package is downloaded to.
+		/// </summary>
+		public unsafe string Package
+		{
+			get
+			{
+				string value;
+				this.TestHR(this.p->get_Package(out value));
+				return value;
+			}
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool CheckForUpdates()
+		{
+			bool available;
+			this.TestHR(this.p->CheckForUpdates(out available));
+			return available;
+		}
+
+		/// <summary>
+		/// Returns at once; the download reports through UpdateProgress and UpdateError.
+		/// </summary>
+		public unsafe void DownloadUpdate()
+		{
+			this.TestHR(this.p->DownloadUpdate());
+		}
+
 		public unsafe Updater()
 		{
 			this._p = null;
