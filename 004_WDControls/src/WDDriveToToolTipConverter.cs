@@ -13,7 +13,7 @@ using DalreZo.Converters;
 
 namespace WDControls
 {
-    [ValueConversion(typeof(WDDrive), typeof(StackPanel))]
+    [ValueConversion(typeof(WdDrive), typeof(StackPanel))]
     public class WDDriveToToolTipConverter : System.Windows.Data.IValueConverter
     {
         #region IValueConverter Members
@@ -29,10 +29,10 @@ namespace WDControls
 
 			if( value != null )
 			{
-				// A value that is not a WDDrive becomes null here; the first drive access then
+				// A value that is not a WdDrive becomes null here; the first drive access then
 				// throws, the outer catch swallows it, and only the heading and first rule are
 				// shown.
-				WDDrive drive = value as WDDrive;
+				WdDrive drive = value as WdDrive;
 			
 				StackPanel panel = new StackPanel();
 			
@@ -93,7 +93,7 @@ namespace WDControls
 					panel.Children.Add( osName );
 
 					// A locked drive's volumes are not listed.
-					if( !drive.IsLocked )
+					if( !drive.IsDriveLocked )
 					{
 						Rectangle greyLine1 = new Rectangle();
 						greyLine1.Fill = greyBrush;
