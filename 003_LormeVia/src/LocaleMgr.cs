@@ -584,10 +584,9 @@ namespace LormeVia
                 if (iterator != null)
                     rval = iterator.Value;
 
-                // rval is the tuid unless the entry is found, so this fallback only runs for a
-                // found but empty segment, or an empty tuid. A missing entry still returns the
-                // key.
-                if (UseEnglishIfKeyNotFound && String.IsNullOrEmpty(rval))
+                // A key missing from the locale, or found with an empty segment, takes the EN-US
+                // entry where there is one.
+                if (UseEnglishIfKeyNotFound && (iterator == null || String.IsNullOrEmpty(rval)))
                 {
                     xPath = string.Format("/tmx/body/tu[@tuid='{0}']/tuv[@xml:lang='EN-US']/seg", tuid);
 
