@@ -1,6 +1,8 @@
 // Stand-in for the maker's unzip tool, which can't be had here. Run as WDUnzip "zip" "folder":
-// extracts the zip into the folder and exits 0, or writes the error and exits 1.
+// extracts each entry of the zip into the folder, replacing a file of the same name, and exits 0,
+// or writes the error and exits 1.
 using System;
+using System.IO;
 using System.IO.Compression;
 
 namespace WDUnzip
@@ -11,7 +13,18 @@ namespace WDUnzip
         {
             try
             {
-                ZipFile.ExtractToDirectory(args[0], args[1]);
+                using (ZipArchive zip = ZipFile.OpenRead(args[0]))
+                {
+                    foreach (ZipArchiveEntry entry in zip.Entries)
+                    {
+                        string path = Path.Combine(args[1], entry.FullName);
+                        Directory.CreateDirectory(Path.GetDirectoryName(path));
+                        if (entry.Name.Length > 0)
+                        {
+                            entry.ExtractToFile(path, true);
+                        }
+                    }
+                }
                 return 0;
             }
             catch (Exception ex)
