@@ -39,10 +39,10 @@ namespace LormeVia
 
         public override object ProvideValue(IServiceProvider serviceProvider)
         {
-            // The ToString result is discarded, so design mode still formats through LocaleMgr.
+            // The designer gets the enum name and does not format through LocaleMgr.
             if (DesignerProperties.GetIsInDesignMode(new DependencyObject()))
             {
-                DOW.ToString();
+                return DOW.ToString();
             }
 
             try

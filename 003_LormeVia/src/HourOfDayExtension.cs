@@ -56,8 +56,8 @@ namespace LormeVia
         {
             if (DesignerProperties.GetIsInDesignMode(new DependencyObject()))
             {
-                // The result is discarded, so design mode still runs the normal formatting path.
-                Hour.ToString();
+                // The designer gets the plain hour and skips the normal formatting path.
+                return Hour.ToString();
             }
 
             try

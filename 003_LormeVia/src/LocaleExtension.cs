@@ -62,16 +62,16 @@ namespace LormeVia
             if (this.Binding != null)
             {
                 IProvideValueTarget target = (IProvideValueTarget)serviceProvider.GetService(typeof(IProvideValueTarget));
-                // Throws when the target is not a FrameworkElement or has no service. The
-                // exception is not caught here.
+                // A target that is not a FrameworkElement has no data context, so the XPath is
+                // looked up as the tuid. A missing service throws, and is not caught here.
                 FrameworkElement element = target.TargetObject as FrameworkElement;
-                XmlDataProvider data = element.DataContext as XmlDataProvider;
+                XmlDataProvider data = element == null ? null : element.DataContext as XmlDataProvider;
 
                 if (!string.IsNullOrWhiteSpace(this.Binding.XPath) && data != null && data.Document != null)
                 {
-                    // Searches from the document's first child. An XML declaration counts as the
-                    // first child and would make the XPath miss.
-                    XmlNode val = data.Document.FirstChild.SelectSingleNode(this.Binding.XPath);
+                    // Searches from the document's root element, so an XML declaration before it
+                    // does not make the XPath miss.
+                    XmlNode val = data.Document.DocumentElement.SelectSingleNode(this.Binding.XPath);
 
                     if (val != null)
                         this.tuid = val.InnerText;

@@ -752,12 +752,12 @@ namespace LormeVia
                     switch (Instance.CultureFolder)
                     {
                         // these cultures use the MingLiU font
-                        case "zh_CN.lproj":
+                        case "zh_TW.lproj":
                             font = new System.Windows.Media.FontFamily("MingLiU");
                             break;
 
                         // these cultures use the SimSun font
-                        case "zh_TW.lproj":
+                        case "zh_CN.lproj":
                             font = new System.Windows.Media.FontFamily("SimSun");
                             break;
 
