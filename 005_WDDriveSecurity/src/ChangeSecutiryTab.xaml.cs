@@ -269,9 +269,17 @@ namespace WDDriveSecurity
             if ((this.PART_DisableAutoUnlocking.IsChecked.HasValue && this.PART_DisableAutoUnlocking.IsChecked.Value))
             {
                 // This path needs only the selection, not the current password's value. The form
-                // is cleared afterwards.
+                // is cleared afterwards; a failed drive call keeps it and shows the failure message.
                 Boolean useUI = true;
-                this._Drive.RemoveEncryptedPassword(useUI);
+                try
+                {
+                    this._Drive.RemoveEncryptedPassword(useUI);
+                }
+                catch
+                {
+                    System.Windows.MessageBox.Show(System.Windows.Application.Current.MainWindow, LocaleMgr.Instance.LookupString("AUTHENTICATION_FAILED_inf"), System.Windows.Application.Current.MainWindow.Title, MessageBoxButton.OK, MessageBoxImage.Hand);
+                    return;
+                }
                 this.PART_CurrentPassword.Password = String.Empty;
                 this.PART_Password.Password = String.Empty;
                 this.PART_Verify.Password = String.Empty;
@@ -331,7 +339,7 @@ namespace WDDriveSecurity
                             this.PART_Verify.Password = String.Empty;
                             this.PART_NewHint.Text = String.Empty;
                             this.PART_ButtonUpdateSecurity.IsEnabled = false;
-                            this.PART_AutoUnlock.IsChecked = false;
+                            this.PART_AutoUnlock.IsChecked = HasStoredPassword;
                             System.Windows.MessageBox.Show(System.Windows.Application.Current.MainWindow, LocaleMgr.Instance.LookupString("CHANGE_SECURITY_IS_SET_inf"), System.Windows.Application.Current.MainWindow.Title, MessageBoxButton.OK, MessageBoxImage.Information);
                         }
                         else
