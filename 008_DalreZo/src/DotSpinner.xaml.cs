@@ -63,6 +63,7 @@ namespace DalreZo
         private void EndSpinning()
         {
             _timer.Stop();
+            _timer.Tick -= BeginSpinning;
             _timer.Tick -= AnimationTickHandler;
             Opacity = 0;
         }
@@ -76,7 +77,7 @@ namespace DalreZo
             ellipse.SetValue(Canvas.TopProperty, 50 + Math.Cos(Math.PI * (0.2 * sequence + 1)) * 50);
         }
 
-        private static DateTime lastTime;
+        private DateTime lastTime;
         private void AnimationTickHandler(object sender, EventArgs e)
         {
             DateTime nowTime = DateTime.Now;

@@ -109,12 +109,17 @@ namespace DalreZo
                         driveItem.Header = dirInfoDrive;
                         PART_Folders.Items.Add(driveItem);
                         // A null child is a placeholder that makes the node expandable.
-                        // OnItemExpanded swaps in the real subfolders.
-                        if (dirInfoDrive.GetDirectories().Length > 0)
+                        // OnItemExpanded swaps in the real subfolders. A root that cannot be
+                        // listed stays in the tree without one.
+                        try
                         {
-                            driveItem.Expanded += OnItemExpanded;
-                            driveItem.Items.Add(null);
+                            if (dirInfoDrive.GetDirectories().Length > 0)
+                            {
+                                driveItem.Expanded += OnItemExpanded;
+                                driveItem.Items.Add(null);
+                            }
                         }
+                        catch { }
                     }
                 }
 
