@@ -104,6 +104,13 @@ namespace WDControls
 			{
 				e.Result = ex;
 			}
+			finally
+			{
+				if (process != null)
+				{
+					process.Dispose();
+				}
+			}
 		}
 
 		private void OnDriveEraseCompleted(object sender, RunWorkerCompletedEventArgs e)

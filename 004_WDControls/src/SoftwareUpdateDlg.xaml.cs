@@ -67,21 +67,23 @@ namespace WDControls
                 startInfo.FileName = "WDUnzip.exe";
                 startInfo.Arguments = string.Format("\"{0}\" \"{1}\"", zipFile, extractTo);
                 startInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                Process unzip = Process.Start(startInfo);
-                unzip.WaitForExit();
-                e.Result = unzip.ExitCode;
-                if(unzip.ExitCode==0)
+                using (Process unzip = Process.Start(startInfo))
+                {
+                   unzip.WaitForExit();
+                   e.Result = unzip.ExitCode;
+                }
+                if((int)e.Result==0)
                 {
                    // Process update package
                    foreach(string sFile in Directory.EnumerateFiles(extractTo,"*.msi"))
                    {
                       string arg=string.Format("/i \"{0}\"", sFile);
-                      Process.Start("msiexec", arg);
+                      Process.Start("msiexec", arg)?.Dispose();
                       return;               
                    }
                    foreach(string sFile in Directory.EnumerateFiles(extractTo,"*.exe"))
                    {
-                      Process.Start(sFile);
+                      Process.Start(sFile)?.Dispose();
                       return;               
                    }                   
                 }
@@ -99,7 +101,8 @@ namespace WDControls
             Application.Current.MainWindow.Cursor = null;
             ((UIElement)Application.Current.MainWindow.Content).IsEnabled = true;
 
-            int exitCode = (int)e.Result;
+            // Result throws when the worker failed, so it is read only when there is no error.
+            int exitCode = e.Error == null ? (int)e.Result : -1;
             if (exitCode == 0)
             {
                 Application.Current.MainWindow.Close();

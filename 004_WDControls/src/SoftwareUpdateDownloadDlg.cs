@@ -66,14 +66,20 @@ namespace WDControls
                     {
                         PART_File.Visibility = Visibility.Collapsed;
                     }
-                    // Runs only when an update exists; otherwise the dialog stays open at zero
-                    // progress.
+                    // Runs only when an update exists; otherwise the user is told that the
+                    // software is up to date and the dialog closes once shown.
                     Updater.DownloadUpdate();
+                }
+                else
+                {
+                    SoftwareUpdateDlg.OnDisplayUpdateInfo("SOFTWARE_UPTODATE_inf");
+                    Dispatcher.BeginInvoke(new Action(Close));
                 }
             }
             catch (System.Exception ex)
             {
                 MessageBox.Show(Application.Current.MainWindow, ex.Message, Application.Current.MainWindow.Title, MessageBoxButton.OK, MessageBoxImage.Hand);
+                Dispatcher.BeginInvoke(new Action(Close));
             }
         }
 

@@ -107,7 +107,7 @@ namespace WDControls
                             DriveInfo di = new DriveInfo(string.Format("{0}{1}{2}", c, System.IO.Path.VolumeSeparatorChar, System.IO.Path.DirectorySeparatorChar));
                             TextBlock volumeInfoTextBlock = new TextBlock();
                             // Shows the label followed by the letter, e.g. "Data (E:)".
-                            volumeInfoTextBlock.Text = string.Format(string.Format("{0} ({1}{2})", di.VolumeLabel, c, System.IO.Path.VolumeSeparatorChar));
+                            volumeInfoTextBlock.Text = string.Format("{0} ({1}{2})", di.VolumeLabel, c, System.IO.Path.VolumeSeparatorChar);
                             panel.Children.Add(volumeInfoTextBlock);
 						}
 					}
