@@ -328,7 +328,7 @@ namespace VelleTix
                 PART_Extended.Visibility = Visibility.Visible;
                 PART_Quick_Button.IsEnabled = false;
                 PART_SMART_Button.IsEnabled = false;
-                WDDM.DiagnosticStatusEventArgs s = new WDDM.DiagnosticStatusEventArgs(_Drive.DeviceUniqueId, WDDM.DiagnosticOperations.QuickSelfTest, "start");
+                WDDM.DiagnosticStatusEventArgs s = new WDDM.DiagnosticStatusEventArgs(_Drive.DeviceUniqueId, WDDM.DiagnosticOperations.ExtendedSelfTest, "start");
                 PART_Extended_Progress.Visibility = Visibility.Visible;
                 UpdateProgress(this, s);
             }
