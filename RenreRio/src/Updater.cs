@@ -22,13 +22,13 @@ namespace RenreRio
 				{
 					CUpdaterInternal *created;
 					// Allocates 12 bytes for the native object before running its constructor.
-					CUpdaterInternal *memory = (CUpdaterInternal *)Module1.@new(12u);
+					CUpdaterInternal *memory = (CUpdaterInternal *)NativeUpdater.@new(12u);
 					bool constructed = false;
 					try
 					{
 						if (memory != null)
 						{
-							created = Module1.ConstructUpdaterInternal(memory);
+							created = NativeUpdater.ConstructUpdaterInternal(memory);
 						}
 						else
 						{
@@ -42,25 +42,25 @@ namespace RenreRio
 					{
 						if (!constructed)
 						{
-							Module1.delete((void *)memory);
+							NativeUpdater.delete(memory);
 						}
 					}
 					this._p = created;
 					// Initialisation gets this wrapper so native code can raise its events back on
 					// it.
-					int num2 = Module1.InitUpdaterInternal(created, this);
-					if (num2 < 0)
+					int hr = NativeUpdater.InitUpdaterInternal(created, this);
+					if (hr < 0)
 					{
 						CUpdaterInternal *p = this._p;
 						if (p != null)
 						{
-							Module1.ReleaseUpdaterInternal(p);
-							Module1.delete((void *)p);
+							NativeUpdater.ReleaseUpdaterInternal(p);
+							NativeUpdater.delete(p);
 						}
 						// Clearing the pointer after a failed init lets the next access try again
 						// instead of using a half-built object.
 						this._p = null;
-						Marshal.ThrowExceptionForHR(num2);
+						Marshal.ThrowExceptionForHR(hr);
 					}
 				}
 				// Dereferences the first field of the native object, so _p must be non-null at
@@ -191,8 +191,8 @@ namespace RenreRio
 			CUpdaterInternal *p = this._p;
 			if (p != null)
 			{
-				Module1.ReleaseUpdaterInternal(p);
-				Module1.delete((void *)p);
+				NativeUpdater.ReleaseUpdaterInternal(p);
+				NativeUpdater.delete(p);
 			}
 		}
 
@@ -242,10 +242,10 @@ namespace RenreRio
 				Delegate[] invocationList = this._UpdateAvailable.GetInvocationList();
 				for (int i = 0; i < invocationList.Length; i++)
 				{
-					Delegate @delegate = invocationList[i];
+					Delegate handler = invocationList[i];
 					try
 					{
-						@delegate.DynamicInvoke(args);
+						handler.DynamicInvoke(args);
 					}
 					catch (Exception)
 					{
@@ -262,10 +262,10 @@ namespace RenreRio
 				Delegate[] invocationList = this._UpdateError.GetInvocationList();
 				for (int i = 0; i < invocationList.Length; i++)
 				{
-					Delegate @delegate = invocationList[i];
+					Delegate handler = invocationList[i];
 					try
 					{
-						@delegate.DynamicInvoke(args);
+						handler.DynamicInvoke(args);
 					}
 					catch (Exception)
 					{
@@ -282,10 +282,10 @@ namespace RenreRio
 				Delegate[] invocationList = this._UpdateProgress.GetInvocationList();
 				for (int i = 0; i < invocationList.Length; i++)
 				{
-					Delegate @delegate = invocationList[i];
+					Delegate handler = invocationList[i];
 					try
 					{
-						@delegate.DynamicInvoke(args);
+						handler.DynamicInvoke(args);
 					}
 					catch (Exception)
 					{
@@ -305,8 +305,8 @@ namespace RenreRio
 				CUpdaterInternal *p = this._p;
 				if (p != null)
 				{
-					Module1.ReleaseUpdaterInternal(p);
-					Module1.delete((void *)p);
+					NativeUpdater.ReleaseUpdaterInternal(p);
+					NativeUpdater.delete(p);
 					// Clearing _p makes a repeated Dispose a no-op and lets a later access create
 					// a new updater.
 					this._p = null;

@@ -1,5 +1,5 @@
 // Stand-in for the native part of the updater, which can't be had here: it is compiled into the
-// RenreRio assembly in place of the native code that Updater.cs calls. Module1 allocates and
+// RenreRio assembly in place of the native code that Updater.cs calls. NativeUpdater allocates and
 // builds CUpdaterInternal, whose first field is the IBriteTix interface pointer; IBriteTix hands
 // each call to an UpdateEngine (UpdateEngine.cs) and returns an HRESULT.
 using System;
@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 
 namespace RenreRio
 {
-	internal static unsafe class Module1
+	internal static unsafe class NativeUpdater
 	{
 		public static void* @new(uint size)
 		{
