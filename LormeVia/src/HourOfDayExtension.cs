@@ -42,8 +42,7 @@ namespace LormeVia
                 DateTimeFormatInfo theInfo = new CultureInfo(LocaleMgr.Instance.CultureName, false).DateTimeFormat;
                 DateTime now = DateTime.Now;
                 DateTime dt = new DateTime(now.Year, now.Month, now.Day, value, 0, 0);
-                String formatted = dt.ToString(DateTimeFormatTime, theInfo);
-                return formatted;
+                return dt.ToString(DateTimeFormatTime, theInfo);
             }
             catch
             {
@@ -67,8 +66,7 @@ namespace LormeVia
                 DateTimeFormatInfo theInfo = new CultureInfo(LocaleMgr.Instance.CultureName, false).DateTimeFormat;
                 DateTime now = DateTime.Now;
                 DateTime dt = new DateTime(now.Year, now.Month, now.Day, Hour, Minute, 0);
-                String formatted = dt.ToString(DateTimeFormatTime, theInfo);
-                return formatted;
+                return dt.ToString(DateTimeFormatTime, theInfo);
             }
 
             catch

@@ -272,7 +272,7 @@ namespace LormeVia
                     provider.Document = new XmlDocument();
                     _instance.Provider.Add(appName, provider);
                 }
-                provider = _instance.Provider[appName] as XmlDataProvider;
+                provider = _instance.Provider[appName];
                 provider.Document.LoadXml(tmxXml);
             }
             catch (Exception ex)
@@ -308,7 +308,7 @@ namespace LormeVia
                     _instance.Provider.Add(appName, provider);
                 }
 
-                provider = _instance.Provider[appName] as XmlDataProvider;
+                provider = _instance.Provider[appName];
                 // An empty document has no root to append to, so the first file is loaded whole.
                 if (provider.Document.DocumentElement == null)
                 {
