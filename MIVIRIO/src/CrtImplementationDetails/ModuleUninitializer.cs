@@ -46,7 +46,7 @@ namespace CrtImplementationDetails
 	Monitor.Enter(@lock, ref lockTaken);
 	// The delegate is prepared in advance so it can run inside a constrained region during
 	// shutdown.
-	RuntimeHelpers.PrepareDelegate((System.Delegate)handler);
+	RuntimeHelpers.PrepareDelegate(handler);
 	this.Push(handler);
       }
       finally
