@@ -15,7 +15,6 @@ namespace DalreZo
             WindowHelper.RemoveIcon(this);
             WindowHelper.AddContextHelp(this);
 
-            IntPtr hWnd = new WindowInteropHelper(this).Handle;
             ((HwndSource)PresentationSource.FromVisual(this)).AddHook(new HwndSourceHook(HelpHook));
         }
 

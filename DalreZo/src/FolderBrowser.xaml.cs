@@ -83,14 +83,14 @@ namespace DalreZo
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            PopupateFolders();
+            PopulateFolders();
         }
 
         #endregion
 
         #region Event Handlers
 
-        private void PopupateFolders()
+        private void PopulateFolders()
         {
             try
             {
@@ -159,7 +159,6 @@ namespace DalreZo
                     }
                 }
                 catch { }
-                finally { }
                 // Whatever the walk reached, the path text reverts to the requested folder.
                 PART_Folders.SelectedValuePath = _SelectedFolder;
             }
@@ -199,21 +198,18 @@ namespace DalreZo
                         item.Items.Add(dirItem);
                     }
                     catch { }
-                    finally { }
                 }
             }
             catch { }
-            finally { }
 
         }
 
         private void OnSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             TreeViewItem item = (TreeViewItem)e.NewValue;
-            TreeViewItem prevItem = (TreeViewItem)e.OldValue;
             try
             {
-                if ((bool)item.IsSelected)
+                if (item.IsSelected)
                 {
                     DirectoryInfo dirInfo = item.Header as DirectoryInfo;
                     PART_Folders.SelectedValuePath = dirInfo.FullName;
@@ -226,7 +222,6 @@ namespace DalreZo
                 }
             }
             catch { }
-            finally { }
         }
 
         private void OnOK(object sender, RoutedEventArgs e)
@@ -279,7 +274,7 @@ namespace DalreZo
             if (result.HasValue && result.Value)
             {
                 SelectedFolder = fbNewFolder.NewFolderPath;
-                PopupateFolders();
+                PopulateFolders();
             }
         }
 

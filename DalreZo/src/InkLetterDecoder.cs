@@ -61,7 +61,7 @@ namespace DalreZo
             char[] chars;
             // Two bytes per input character, e.g. "AB" gives 4 bytes.
             byte[] segments = new byte[message.Length * 2];
-            byte[] tempSegment = new byte[2];
+            byte[] tempSegment;
             int i = 0;
 
             // Grab the string, and convert it to a list with each letter.
