@@ -166,7 +166,7 @@ namespace WDControls
                 RenreRio.Updater ws = new RenreRio.Updater();
                 ws.ProductID = System.Configuration.ConfigurationManager.AppSettings["UpdatePID"];
                 ws.SoftwareID = System.Configuration.ConfigurationManager.AppSettings["UpdateSWID"];
-                ws.UpdateType = System.Configuration.ConfigurationManager.AppSettings["UpdateType"]; ;
+                ws.UpdateType = System.Configuration.ConfigurationManager.AppSettings["UpdateType"];
                 ws.Language = LocaleMgr.Instance.ThreeLetterCode.ToLower();
                 ws.Version = version4digits;
                 ws.OSVersion = Environment.OSVersion.VersionString;

@@ -44,7 +44,7 @@ namespace WDControls
                 System.Reflection.Assembly assm = System.Reflection.Assembly.GetEntryAssembly();
                 // Indexing [0] throws if the entry assembly has no file version; the catch below
                 // reports that like any other failure.
-                System.Reflection.AssemblyFileVersionAttribute fileVersion = assm.GetCustomAttributes(typeof(System.Reflection.AssemblyFileVersionAttribute).UnderlyingSystemType, false)[0] as System.Reflection.AssemblyFileVersionAttribute;
+                System.Reflection.AssemblyFileVersionAttribute fileVersion = assm.GetCustomAttributes(typeof(System.Reflection.AssemblyFileVersionAttribute), false)[0] as System.Reflection.AssemblyFileVersionAttribute;
                 Updater.ProductID = System.Configuration.ConfigurationManager.AppSettings["UpdatePID"];
                 Updater.SoftwareID = System.Configuration.ConfigurationManager.AppSettings["UpdateSWID"];
                 Updater.UpdateType = System.Configuration.ConfigurationManager.AppSettings["UpdateType"];
@@ -57,10 +57,10 @@ namespace WDControls
                     // Both separators are accepted so a local path or a URL yields its last
                     // segment, e.g. "a/b/pkg.exe" gives "pkg.exe"; an empty package string hides
                     // the label.
-                    String[] Parts1 = Updater.Package.Split(new Char[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
-                    if (Parts1.Length > 0)
+                    String[] parts = Updater.Package.Split(new Char[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (parts.Length > 0)
                     {
-                        PART_File.Text = Parts1[Parts1.Length - 1];
+                        PART_File.Text = parts[parts.Length - 1];
                     }
                     else
                     {
