@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;               // DataContract
 using System.Runtime.InteropServices;             // DllImport, StructLayout, MarshalAs
 using System.Xml.Serialization;                   // XmlEnum
-using WDNet;
 
 
 
